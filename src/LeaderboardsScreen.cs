@@ -461,12 +461,13 @@ public class LeaderboardsScreen : MonoBehaviour
 		// running until results arrive here.
 		StopAllCoroutines();
 
-		// If the user tries to move to a page that doesn't have any scores, decrement
-		// the page number and attempt another score retrieval.
-		if(totalScoresFound <= 0)
+		// If the user moves past the last page that has scores, step back a page and attempt
+		// another score retrieval. An empty page 0 falls through to "No scores found.".
+		if(totalScoresFound <= 0 && currentPage > 0)
 		{
 			currentPage--;
 			UpdateLeaderboard();
+			return;
 		}
 
 		// No scores found, carry on.

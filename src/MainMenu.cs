@@ -376,6 +376,7 @@ public class MainMenu : MonoBehaviour
 		if (elapsedTime <= 0)
 		{
 			elapsedTime = timeBetweenLetterUpdateCalls;
+			StartCoroutine(UpdateText(timeBetweenLetterChanges));
 		}
 	}
 
