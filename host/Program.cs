@@ -66,7 +66,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("exception: " + e);
+                Console.WriteLine("error: " + e.Message);
             }
         }
     }

@@ -231,9 +231,9 @@ public static class Scenes
         var component = holder.gameObject.AddComponent<PowerupButton>();
         component.Powerup = powerup;
         component.PowerupTexture = Sprite<OTSprite>(powerup + "Icon", holder, 0, 28, 40, 40, false, "PowerupTexture");
-        component.GoldTexture = Sprite<OTSprite>("GoldCoin", holder, -35, -35, 24, 24, false, "GoldTexture");
-        component.GoldText = Text("Price", holder, 15, -35, "0", false, "GoldCount");
-        component.HelpTextQuestionMark = Text("HelpButton", holder, 52, 42, "?", true);
+        component.GoldTexture = Sprite<OTSprite>(powerup + "Coin", holder, -35, -35, 24, 24, false, "GoldTexture");
+        component.GoldText = Text(powerup + "Price", holder, 15, -35, "0", false, "GoldCount");
+        component.HelpTextQuestionMark = Text(powerup + "Help", holder, 52, 42, "?", true);
         component.HelpTextQuestionMark.depth = -5;
         return button;
     }

@@ -8,7 +8,7 @@ public class ExperienceManager : MonoBehaviour
 {
     const float fastStreakWindow = 3f;
     const int experiencePerAnswer = 10;
-    const int experiencePerLevel = 100;
+    const int experiencePerLevel = 1000;
     const string experienceKey = "Experience";
 
     /// <summary>

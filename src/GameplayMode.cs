@@ -162,8 +162,9 @@ public abstract class GameplayMode : MonoBehaviour
     }
 
     /// <summary>
-    /// Answers one more random tile. The new current question (QuestionList[0]) keeps its tile
-    /// unless it is the last one; the caller then moves on or ends the game.
+    /// Answers one more random tile. Tiles are answered by value, so a tile may take any question
+    /// with its value; QuestionList[0] (the new current question) is left to the player unless it
+    /// is the last one. The caller then moves on or ends the game.
     /// </summary>
     void CheckForExtraQuestionPowerupTrigger()
     {
@@ -172,6 +173,7 @@ public abstract class GameplayMode : MonoBehaviour
             return;
         }
 
+        var firstIndex = QuestionList.Count == 1 ? 0 : 1;
         var candidates = new List<BoardPiece>();
         foreach (var sprite in boardPieceSprites)
         {
@@ -181,7 +183,7 @@ public abstract class GameplayMode : MonoBehaviour
             }
 
             var piece = sprite.GetComponent<BoardPiece>();
-            if (!piece.IsAnswered && QuestionList.Contains(piece.QuestionHelper) && (QuestionList.Count == 1 || piece.QuestionHelper != QuestionList[0]))
+            if (!piece.IsAnswered && QuestionList.FindIndex(firstIndex, q => q.Answer == piece.QuestionHelper.Answer) >= 0)
             {
                 candidates.Add(piece);
             }
@@ -193,9 +195,16 @@ public abstract class GameplayMode : MonoBehaviour
         }
 
         var chosen = candidates[Random.Range(0, candidates.Count)];
+        // The tile's own question when it is still asked, else another with the same value.
+        var index = QuestionList.IndexOf(chosen.QuestionHelper);
+        if (index < firstIndex)
+        {
+            index = QuestionList.FindIndex(firstIndex, q => q.Answer == chosen.QuestionHelper.Answer);
+        }
+
         Debug.Log("Extra piece answered: " + chosen.QuestionHelper.Answer);
         chosen.IsAnswered = true;
-        QuestionList.Remove(chosen.QuestionHelper);
+        QuestionList.RemoveAt(index);
 
         // DestroySprite is the mode's own callback, found by name on this object.
         iTween.RotateTo(chosen.Sprite.gameObject, iTween.Hash("time", 0.2f, "easetype", iTween.EaseType.easeInQuad, "z", Random.Range(0, 2) == 0 ? 120f : -120f));

@@ -79,14 +79,13 @@ public class GameplayMode_Arcade : GameplayMode
         // before the line that recomputes size.
         var heightOffset = (GlobalSingleton.DesignHeight / 2) - height - 300;
  
-        var maxRatio = 4;
+        var maxRatio = columns;
 
         var sidePadding = 0.1f; // As a percentage of the screen to edge
         var totalSideOffset = GlobalSingleton.DesignWidth * sidePadding;
         var halfWidth = GlobalSingleton.DesignWidth - totalSideOffset;
         var eachOffsetX = totalSideOffset / (float)columns;
-        // Tile width is a quarter of 90% of the design width, so five columns plus gaps extend
-        // past that 90%.
+        // Tile width is 90% of the design width split over the columns, so all five columns fit.
         var widthForEachPiece = halfWidth / (float)maxRatio;
 
         size = new Vector2(widthForEachPiece, widthForEachPiece);
