@@ -38,9 +38,8 @@ public static class Program
             }
         }
 
-        EngineLoop.SceneLoader = Scenes.Load;
-        EngineLoop.LoadScene(scene);
-        Frame();
+        RealTime = true;
+        Start(scene);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -54,15 +53,13 @@ public static class Program
             {
                 Console.WriteLine("> " + line);
             }
-            string[] words = line.Split(new[] { ' ' }, 2);
-            string argument = words.Length > 1 ? words[1].Trim() : string.Empty;
-            if (words[0] == "quit")
+            if (line == "quit")
             {
                 return;
             }
             try
             {
-                Run(words[0], argument);
+                Run(line);
             }
             catch (Exception e)
             {
@@ -71,8 +68,31 @@ public static class Program
         }
     }
 
-    static void Run(string command, string argument)
+    /// <summary>
+    /// Frames keep pace with a real clock (30 a second) when set, as the program runs; tests run them
+    /// as fast as they go unless they wait for a server.
+    /// </summary>
+    public static bool RealTime;
+
+    /// <summary>
+    /// Registers the scene loader, loads the first scene and runs one frame, so Awake and Start
+    /// have run before the first command.
+    /// </summary>
+    public static void Start(string scene)
     {
+        EngineLoop.SceneLoader = Scenes.Load;
+        EngineLoop.LoadScene(scene);
+        Frame();
+    }
+
+    /// <summary>
+    /// Runs one command line (tap, click, type, key, wait, show).
+    /// </summary>
+    public static void Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 2);
+        string command = words[0];
+        string argument = words.Length > 1 ? words[1].Trim() : string.Empty;
         switch (command)
         {
             case "tap":
@@ -114,6 +134,10 @@ public static class Program
     static void Frame()
     {
         EngineLoop.Step(frameTime);
+        if (!RealTime)
+        {
+            return;
+        }
         nextFrame += TimeSpan.FromSeconds(frameTime);
         TimeSpan ahead = nextFrame - clock.Elapsed;
         if (ahead > TimeSpan.Zero)
@@ -140,10 +164,15 @@ public static class Program
             Console.WriteLine("tap: no object " + target);
             return;
         }
+        Tap(go);
+    }
+
+    public static void Tap(GameObject go)
+    {
         Vector3 pointer = ScreenPoint(go);
         if (!OnScreen(pointer))
         {
-            Console.WriteLine("tap: " + target + " is off screen");
+            Console.WriteLine("tap: " + go.name + " is off screen");
             return;
         }
         Input.mousePosition = pointer;

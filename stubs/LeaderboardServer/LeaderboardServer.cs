@@ -17,6 +17,15 @@ using System.Threading;
 /// </summary>
 public class LeaderboardServer
 {
+    /// <summary>Runs the stand-in on 127.0.0.1 at the port given as the first argument (default 8080).</summary>
+    public static void Main(string[] args)
+    {
+        int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+        new LeaderboardServer(port).Start();
+        Console.WriteLine("leaderboard server on http://127.0.0.1:" + port + "/ (Ctrl+C stops it)");
+        Thread.Sleep(Timeout.Infinite);
+    }
+
     private class Entry
     {
         public string Device, Mode;
