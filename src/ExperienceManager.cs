@@ -71,6 +71,11 @@ public class ExperienceManager : MonoBehaviour
 
     void AddExperience(int amount)
     {
+        // Practice stays offline: it earns no experience, so it never submits a level.
+        if (GlobalSingleton.Mode == GlobalSingleton.GameMode.Practice)
+        {
+            return;
+        }
         var experience = Experience + amount;
         while (experience >= ExperienceForNextLevel)
         {

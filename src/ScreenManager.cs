@@ -29,6 +29,7 @@ public class ScreenManager : MonoBehaviour
     private static Vector3 nextPosition;
     private static bool isNextPositionSet;
     private static Vector3 mainMenuPosition;
+    private static bool isBackButtonPressed;
 
     /// <summary>
     /// Where the next forward slide goes. A forward slide with no new position set moves one screen
@@ -51,10 +52,7 @@ public class ScreenManager : MonoBehaviour
     public static void BackButtonInput(OTObject owner)
     {
         SingletonBehavior<IAudioManager>.Instance.PlaySfx("BackButton");
-        if (BackButtonEvent != null)
-        {
-            BackButtonEvent();
-        }
+        isBackButtonPressed = true;
     }
 
     private void Awake()
@@ -65,6 +63,24 @@ public class ScreenManager : MonoBehaviour
         currentPosition = transform.position;
         isNextPositionSet = false;
         BackButtonEvent = null;
+        isBackButtonPressed = false;
+    }
+
+    /// <summary>
+    /// The back event (for a back tap or the phone's back key) is raised after MainMenu handled
+    /// the press, so MainMenu still sees the custom practice screen open and only the listener
+    /// closes it.
+    /// </summary>
+    private void LateUpdate()
+    {
+        if (isBackButtonPressed || InputManager.IsBackButtonPressed())
+        {
+            isBackButtonPressed = false;
+            if (BackButtonEvent != null)
+            {
+                BackButtonEvent();
+            }
+        }
     }
 
     /// <summary>

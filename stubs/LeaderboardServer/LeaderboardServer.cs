@@ -50,7 +50,9 @@ public class LeaderboardServer
 
     public LeaderboardServer(int port)
     {
+        // Also by the name localhost, which the game's default URL uses (the listener checks the host).
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        listener.Prefixes.Add("http://localhost:" + port + "/");
     }
 
     public void Start()
@@ -109,6 +111,7 @@ public class LeaderboardServer
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             context.Response.StatusCode = status;
             context.Response.ContentType = "text/plain; charset=utf-8";
+            context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
