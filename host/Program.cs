@@ -254,17 +254,6 @@ public static class Program
 
     static bool IsLive(GameObject go)
     {
-        if (!EngineLoop.Objects.Contains(go))
-        {
-            return false;
-        }
-        for (Transform t = go.transform; t != null; t = t.parent)
-        {
-            if (!t.gameObject.activeSelf)
-            {
-                return false;
-            }
-        }
-        return true;
+        return EngineLoop.Objects.Contains(go) && go.activeInHierarchy;
     }
 }

@@ -380,8 +380,7 @@ public static class Scenes
 
     static void BackButton(Transform screen, float left)
     {
-        var back = Sprite<OTSprite>("BackButton", screen, left - 180, 360, 100, 50, true, "BackButton");
-        Text("BackButtonLabel", back.transform, 0, 0, "Back");
+        Button("BackButton", screen, left - 180, 360, 100, 50, "Back", "BackButton");
     }
 
     /// <summary>
