@@ -18,9 +18,14 @@ public static class Scenes
 
     public static void Load(string name)
     {
-        var ot = Obj("OT", null, 0, 0);
-        ot.AddComponent<OT>();
-        ot.AddComponent<OTSounds>().soundClips = soundLengths.Select(c => new OTSoundClip { name = c.Key, clip = AudioClip.Create(c.Key, c.Value) }).ToArray();
+        // The sounds outlive the scene, so one asked for on the frame a scene loads is still heard.
+        if (OTSounds.instance == null)
+        {
+            var sounds = Obj("OTSounds", null, 0, 0);
+            UnityEngine.Object.DontDestroyOnLoad(sounds);
+            sounds.AddComponent<OTSounds>().soundClips = soundLengths.Select(c => new OTSoundClip { name = c.Key, clip = AudioClip.Create(c.Key, c.Value) }).ToArray();
+        }
+        Obj("OT", null, 0, 0).AddComponent<OT>();
         switch (name)
         {
             case "Splash": Splash(); break;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Plays clips by name through Orthello's OTSound, which the scene's OTSounds runs frame by frame.
+/// Plays clips by name through Orthello's OTSound, which OTSounds runs frame by frame.
 /// The on/off choice is kept in PlayerPrefs so it survives a restart.
 /// </summary>
 public class AudioManager : MonoBehaviour, IAudioManager

@@ -59,6 +59,7 @@ public class GameplayTests : Play
         // Half the guesses right: 3333 * 0.5, no streak bonus, 10 a second played.
         Assert.Equal(1666 + (int)(score.Time * 10), score.Score);
         Run("wait 6");
+        Assert.True(Printed("sound: GameWon"));
         Assert.Equal("50%", Text("Accuracy_MovesValue"));
         AssertPaidOnce(0.15f);
     }

@@ -14,7 +14,7 @@ public class OTSound
     // Nothing here sets a delay or a duration, so a sound starts at once and ends with its clip.
     private float delay = 0f, duration = 0f, elapsed;
 
-    /// <summary>Looks the clip up by lower-cased name and joins the scene's OTSounds list.</summary>
+    /// <summary>Looks the clip up by lower-cased name and joins the OTSounds list.</summary>
     public OTSound(string name)
     {
         owner = OTSounds.instance;
