@@ -39,6 +39,7 @@ public static class Program
         }
 
         RealTime = true;
+        Application.quitting += () => Environment.Exit(0);
         Start(scene);
 
         string line;
@@ -76,10 +77,15 @@ public static class Program
 
     /// <summary>
     /// Registers the scene loader, loads the first scene and runs one frame, so Awake and Start
-    /// have run before the first command.
+    /// have run before the first command. A mode scene is the mode Play Again and Restart go back to.
     /// </summary>
     public static void Start(string scene)
     {
+        GlobalSingleton.GameMode mode;
+        if (scene.EndsWith("Mode") && Enum.TryParse(scene.Substring(0, scene.Length - 4), out mode))
+        {
+            ChoosePowerups.ModeToLoad = mode;
+        }
         EngineLoop.SceneLoader = Scenes.Load;
         EngineLoop.LoadScene(scene);
         Frame();

@@ -30,7 +30,6 @@ public class ArcadeGameTests : Play
     [Fact]
     public void GameOverButtonsWaitASecondThenPlayAgainAndGoToTheMenu()
     {
-        ChoosePowerups.ModeToLoad = GlobalSingleton.GameMode.Arcade;
         Start("ArcadeMode");
         PlayToGameOver(() => Answer());
         int first = GlobalSingleton.Score.Score;

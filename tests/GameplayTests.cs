@@ -36,6 +36,8 @@ public class GameplayTests : Play
         Assert.Equal((int)(10000 - score.Time * score.Moves), score.Score);
         Assert.Equal(targets.ToString(), Text("Accuracy_MovesValue"));
         AssertPaidOnce(0.1f);
+        Run("tap Button_PlayAgain", "tap ContinueButton");
+        Assert.Equal("ReverseMode", Application.loadedLevelName);
     }
 
     [Fact]

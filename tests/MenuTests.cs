@@ -72,8 +72,10 @@ public class MenuTests : Play
         Run("tap BackButton", "wait 0.6");
         Assert.True(Shown("TitleText"));
         Assert.False(Shown("RefreshButton"));
+        bool quit = false;
+        Application.quitting += () => quit = true;
         Run("key back");
-        Assert.True(Printed("quit"));
+        Assert.True(quit);
     }
 
     [Fact]

@@ -10,6 +10,8 @@ public class OT : MonoBehaviour
     /// <summary>When true, DestroyObject parks copies of prototypes for CreateObject to reuse.</summary>
     public static bool objectPooling;
     public static float fps;
+    private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+    private double lastUpdate = -1;
 
     /// <summary>Host API: registers an inactive template under its name for CreateObject/CreateSprite.</summary>
     public static void AddPrototype(GameObject proto)
@@ -122,13 +124,16 @@ public class OT : MonoBehaviour
     }
 
     /// <summary>
-    /// Measures fps and, while mouse button 0 goes down, is held or goes up, gives the input to the
-    /// topmost (lowest depth) visible, input-registered, active object under the pointer.
+    /// Measures fps from the real time between its updates and, while mouse button 0 goes down, is
+    /// held or goes up, gives the input to the topmost (lowest depth) visible, input-registered,
+    /// active object under the pointer.
     /// </summary>
     void Update()
     {
-        if (Time.deltaTime > 0f)
-            fps = fps > 0f ? fps * 0.9f + 0.1f / Time.deltaTime : 1f / Time.deltaTime;
+        double now = clock.Elapsed.TotalSeconds, delta = now - lastUpdate;
+        if (lastUpdate >= 0 && delta > 0)
+            fps = fps > 0f ? fps * 0.9f + 0.1f / (float)delta : 1f / (float)delta;
+        lastUpdate = now;
 
         if (!Input.GetMouseButtonDown(0) && !Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0))
             return;

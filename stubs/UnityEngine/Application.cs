@@ -46,7 +46,19 @@ namespace UnityEngine
 
         /// <summary>The level is loaded at the end of the current frame.</summary>
         public static void LoadLevel(string name) { EngineLoop.pendingLevel = name; }
-        public static void Quit() { Console.Out.WriteLine("quit"); }
+        internal static bool quitPending;
+
+        /// <summary>Raised at the end of the frame that called Quit; the host ends the program on it.</summary>
+        public static event Action quitting;
+
+        public static void Quit() { Console.Out.WriteLine("quit"); quitPending = true; }
+
+        internal static void EndFrame()
+        {
+            if (!quitPending) return;
+            quitPending = false;
+            quitting?.Invoke();
+        }
         public static void OpenURL(string url) { Console.Out.WriteLine("url: " + url); }
     }
 

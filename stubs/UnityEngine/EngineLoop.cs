@@ -51,7 +51,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: time, Start, Update, coroutines, LateUpdate, OnGUI, destroys, level load.</summary>
+        /// <summary>One frame: time, Start, Update, coroutines, LateUpdate, OnGUI, destroys, level load, quit.</summary>
         public static void Step(float deltaTime = 1f / 30f)
         {
             Time.frameCount++;
@@ -95,6 +95,7 @@ namespace UnityEngine
             if (pendingLevel != null) LoadScene(pendingLevel);
             Input.EndFrame();
             GUI.EndFrame();
+            Application.EndFrame();
         }
 
         /// <summary>Destroys everything (kept objects too) and clears the engine's static state.</summary>
@@ -109,6 +110,7 @@ namespace UnityEngine
             toDestroy.Clear();
             hold = 0;
             pendingLevel = null;
+            Application.quitPending = false;
             Time.Reset();
             Input.Reset();
             GUI.Reset();
