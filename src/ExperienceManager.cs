@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Fast streak and experience: correct answers in quick succession raise the streak, each correct
-/// answer earns XP that grows with it, and enough XP raises the saved level. Draws the XP bar.
+/// answer earns XP that grows with it, and enough XP raises the saved level. Draws the XP bar
+/// (level, XP and streak).
 /// </summary>
 public class ExperienceManager : MonoBehaviour
 {
@@ -93,6 +94,7 @@ public class ExperienceManager : MonoBehaviour
         {
             GUI.Label(new Rect(10f, 10f, 120f, 30f), "Level " + SavedPlayerPrefs.Instance.CurrentLevel);
             GUI.Label(new Rect(130f, 10f, 200f, 30f), "XP " + Experience + "/" + ExperienceForNextLevel);
+            GUI.Label(new Rect(330f, 10f, 140f, 30f), "Fast Streak " + CurrentFastStreak);
         }
     }
 }

@@ -88,12 +88,12 @@ public class SettingsScreen : MonoBehaviour {
     }
 
     /// <summary>
-    /// Closes both panels. This does not restore inputEnabled, which stays false until a Close, OK,
-    /// Cancel or Enter path starts EnableInput.
+    /// Closes both panels and, as the Close, OK, Cancel and Enter paths do, starts EnableInput.
     /// </summary>
     private void ScreenManager_BackButtonEvent() {
         showUsernameGUI = false;
         showCreditsGUI = false;
+        StartCoroutine(EnableInput(0.1f));
     }
 	
     /// <summary>

@@ -204,6 +204,8 @@ public class MenuTests : Play
         Run("tap CreditsButton", "key back", "wait 0.6");
         Assert.True(Shown("TitleText"));
         Assert.False(Drawn("label: Credits"));
+        Run("tap SettingsButton", "wait 0.6", "tap SoundButton");
+        Assert.Equal("Sound: OFF", Text("SoundText"));
     }
 
     [Fact]

@@ -63,7 +63,9 @@ public class PowerupTests : Play
         var manager = Object.FindObjectOfType<ExperienceManager>();
         Assert.Equal(streak, manager.CurrentFastStreak);
         Assert.Contains("label: XP " + experience + "/1000", GUI.LastDrawn);
+        Assert.Contains("label: Fast Streak " + streak, GUI.LastDrawn);
         Run("wait 3");
         Assert.Equal(0, manager.CurrentFastStreak);
+        Assert.Contains("label: Fast Streak 0", GUI.LastDrawn);
     }
 }
