@@ -174,7 +174,7 @@ public class GameplayMode_Reverse : GameplayMode
     {
         var index = 0;
         var textToRemove = "";
-        // Removing a tile's text goes by its rendered value: the last " op value" match is
+        // Removing a tile's text goes by its rendered value: the last whole " op value" term is
         // removed, so with duplicate values it may not be this tile's own text.
         var textToRemoveLength = 0;
         switch (currentQuestionSign)
@@ -191,12 +191,11 @@ public class GameplayMode_Reverse : GameplayMode
                 break;
             case MathBuster2.Sign.Sub:
                 textToRemove = " - " + b.QuestionHelper.Answer;
-                selectedAnswersTotal += b.QuestionHelper.Answer;
                 break;
             case MathBuster2.Sign.Div:
                 textToRemove = " / " + b.QuestionHelper.Answer;
-                // For division the total is not undone step by step. It is rebuilt from the
-                // remaining text below.
+                // For subtraction and division the total is not undone step by step. It is
+                // rebuilt from the remaining text below.
                 break;
             default:
                 textToRemove = " + " + b.QuestionHelper.Answer;
@@ -204,7 +203,7 @@ public class GameplayMode_Reverse : GameplayMode
                 break;
         }
 
-        index = selectedAnswersText.text.LastIndexOf(textToRemove); 
+        index = (selectedAnswersText.text + " ").LastIndexOf(textToRemove + " ");
         if (index == -1)
         {
             // The leading term has no operator before it. When no " op value" match is found, the
@@ -214,12 +213,13 @@ public class GameplayMode_Reverse : GameplayMode
         textToRemoveLength = textToRemove.Length;
         selectedAnswersText.text = selectedAnswersText.text.Remove(index, textToRemoveLength);
 
-        if (currentQuestionSign == MathBuster2.Sign.Div)
+        if (currentQuestionSign == MathBuster2.Sign.Div || currentQuestionSign == MathBuster2.Sign.Sub)
         {
-            // Parses the remaining "a / b / c" text back to integers and divides left to right. A
-            // zero term is not skipped here, so with float division it gives infinity or NaN.
+            // Parses the remaining "a / b / c" or "a - b - c" text back to integers and divides or
+            // subtracts left to right. A zero term is not skipped here, so with float division it
+            // gives infinity or NaN.
             var text = selectedAnswersText.text.Replace(" ", string.Empty);
-            var numberStringList = text.Split('/');
+            var numberStringList = text.Split(currentQuestionSign == MathBuster2.Sign.Div ? '/' : '-');
             var numberList = new int[numberStringList.Length];
             for (var i = 0; i < numberStringList.Length; i++)
             {
@@ -229,7 +229,14 @@ public class GameplayMode_Reverse : GameplayMode
             selectedAnswersTotal = numberList[0];
             for (var i = 1; i < numberList.Length; i++)
             {
-                selectedAnswersTotal /= numberList[i];
+                if (currentQuestionSign == MathBuster2.Sign.Div)
+                {
+                    selectedAnswersTotal /= numberList[i];
+                }
+                else
+                {
+                    selectedAnswersTotal -= numberList[i];
+                }
             }
         }
         SetTotalAnswerText();
@@ -332,22 +339,9 @@ public class GameplayMode_Reverse : GameplayMode
 
     public override void InitiateGameOver()
     {
-        if (SingletonBehavior<IAudioManager>.Instance.audioEnabled)
-        {
-            SingletonBehavior<IAudioManager>.Instance.PlaySfx("GameWon");
-        }
         GamesPlayed++;
-        // This class handles game over itself and never calls base.InitiateGameOver.
-        isGameOver = true;
         SetScore(CompletionTime, TotalGuesses);
-        // Gold is 10% of the score, truncated toward zero, so a negative score takes gold away.
-        var goldAmount = (int) (score*goldPercent);
-        GoldToAward = goldAmount;
-        GameOverScreen.GoldAwardedForMostRecentGame = GoldToAward;
-        Debug.Log("Gold awarded for this game: " + GoldToAward);
-        SavedPlayerPrefs.Instance.Gold += GoldToAward;
-
-        Application.LoadLevel("GameOver");
+        base.InitiateGameOver();
     }
 
     protected override void GetNewQuestionSet()
@@ -456,10 +450,11 @@ public class GameplayMode_Reverse : GameplayMode
             // evenly. For example, 8 and 3 is rerolled, while 8 and 4 gives 2.
             if (question2.Answer == 0 || question1.Answer%question2.Answer != 0) //can't divide by 0 or won't be remainder
             {
-                // When the first value is smaller, only the first two enum values can be picked.
+                // When the first value is smaller, only Add or Mul can be picked, so the result is
+                // not negative.
                 if (question1.Answer - question2.Answer < 0)
                 {
-                    randomSign = (MathBuster2.Sign) UnityEngine.Random.Range(0, 2);
+                    randomSign = (MathBuster2.Sign) (UnityEngine.Random.Range(0, 2)*2);
                 }
                 else
                 {

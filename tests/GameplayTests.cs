@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -9,6 +10,17 @@ public class GameplayTests : Play
         GameplayMode_Practice.MathType = default;
         GameplayMode_Practice.Difficulty = default;
         base.Dispose();
+    }
+
+    /// <summary>
+    /// Reverse: taps the first tile of each value; tapping a selected tile again takes it back.
+    /// </summary>
+    void TapTiles(params int[] values)
+    {
+        foreach (int value in values)
+        {
+            Tap(Tiles().First(p => p.QuestionHelper.Answer == value));
+        }
     }
 
     static float Clock()
@@ -28,7 +40,18 @@ public class GameplayTests : Play
     public void ReverseGameScoresByTimeAndMoves()
     {
         Start("ReverseMode");
-        int targets = 0;
+        Run("wait 4");
+        // Undo of a first term whose " x 1" also begins " x 10", then of a subtraction's first term.
+        TapTiles(1, 5, 10, 1);
+        Assert.Equal("5 x 10", Text("SelectedAnswers"));
+        TapTiles(5, 10);
+        SolveReverse();
+        SolveReverse();
+        Assert.Equal("3 (SUBTRACT)", Mode.CurrentQuestionString);
+        TapTiles(9, 2, 9);
+        Assert.Equal("=2", Text("SelectedAnswersTotal"));
+        TapTiles(2);
+        int targets = 2;
         PlayToGameOver(() => { SolveReverse(); targets++; });
         Run("wait 6");
         var score = (ReverseScore)GlobalSingleton.Score;

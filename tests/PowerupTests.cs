@@ -50,6 +50,20 @@ public class PowerupTests : Play
         Assert.Equal(9000 + gold, SavedPlayerPrefs.Instance.Gold);
     }
 
+    [Fact]
+    public void GoldBonusPaysMoreForAReverseGame()
+    {
+        SavedPlayerPrefs.Instance.Gold = 12000;
+        Start("MainMenu");
+        Run("wait 1", "tap ReverseButton", "wait 0.5", "tap GoldBonusButton", "wait 0.5", "tap ContinueButton");
+        Assert.Equal("ReverseMode", Application.loadedLevelName);
+        int left = SavedPlayerPrefs.Instance.Gold;
+        PlayToGameOver(SolveReverse);
+        int gold = (int)((int)(GlobalSingleton.Score.Score * 0.1f) * 1.5f);
+        Assert.Equal(gold, GameOverScreen.GoldAwardedForMostRecentGame);
+        Assert.Equal(left + gold, SavedPlayerPrefs.Instance.Gold);
+    }
+
     [Theory]
     [InlineData(null, 2, 60)]
     [InlineData("DoubleFastStreakButton", 4, 90)]
