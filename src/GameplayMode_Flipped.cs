@@ -281,18 +281,18 @@ public class GameplayMode_Flipped : GameplayMode
         if (randomAdditionalPowerupPercentage <= ExtraQuestionAnsweredPowerupChance)
         {
             // The index is taken from 0 to totalQuestions, so it assumes totalQuestions equals the
-            // tile count. The loop never ends if every tile is either b or holds the next
-            // question.
+            // tile count. A tile still turning after its answer is never picked. The loop never ends
+            // if every tile is answered or holds the next question.
             var ri = UnityEngine.Random.Range(0, totalQuestions);
             var chosenPiece = boardPieceSprites[ri].GetComponent<BoardPiece>();
-            while (chosenPiece == b || chosenPiece.QuestionHelper == nextQuestionHelper)
+            while (chosenPiece == b || chosenPiece.IsAnswered || chosenPiece.QuestionHelper == nextQuestionHelper)
             {
                 ri = UnityEngine.Random.Range(0, totalQuestions);
                 chosenPiece = boardPieceSprites[ri].GetComponent<BoardPiece>();
             }
 
-            // If no matching answer is found, index 3 is removed. When several questions match,
-            // the last match wins.
+            // The chosen tile is not answered, so its question is in the list. When several
+            // questions match, the last match wins.
             var extraQuestionAnsweredCorrectly = 3;
             for (int i = 0; i < QuestionList.Count; i++)
             {

@@ -405,7 +405,7 @@ public class LeaderboardsScreen : MonoBehaviour
 			// page.
 			if(owner.name == "PreviousButton")
 			{
-				currentPage--;
+				currentPage = Mathf.Max(currentPage - 1, 0);
 				UpdateLeaderboard();
 			}
 			else if(owner.name == "NextButton")
@@ -433,12 +433,12 @@ public class LeaderboardsScreen : MonoBehaviour
 		}
 
 		// The loading animation must start before the fetch coroutines. ScoresLoaded stops all
-		// coroutines, and it may be called as soon as a fetch finishes.
+		// coroutines, and it may be called as soon as a fetch finishes. Each load starts its dots
+		// from the bare base text.
+		loadingText.text = loadingBaseText;
 		StartCoroutine(AnimateLoadingText());
         if (leaderboardFilter == Leaderboards.LeaderboardFilter.Today)
         {
-            // currentPage itself is never clamped, only the value sent with the request. Pressing
-            // Previous on page 0 still requests page 0, but the stored page goes negative.
             StartCoroutine(highScoresController.GetScoresWithin24Hours(leaderboardMode.ToString(), Mathf.Max(currentPage, 0), scoresPerPage));
         }
         else if (leaderboardFilter == Leaderboards.LeaderboardFilter.AroundMe)
@@ -507,8 +507,7 @@ public class LeaderboardsScreen : MonoBehaviour
         loadingText.visible = true;
 
 
-		// The base length is taken from the constant, not the displayed text, so the dot count
-		// stays right even if the label was left holding "No scores found.".
+		// The base length is taken from the constant, not the displayed text.
 		int loadingBaseTextLength = loadingBaseText.Length;
 		yield return new WaitForSeconds(0.4f);
 

@@ -419,9 +419,9 @@ public class SettingsScreen : MonoBehaviour {
                 showUsernameGUI = true;
                 newUsername = syncedUsername;
             } else if (result == 1) {
+                syncedUsername = newUsername;
                 NativeDialogs.Instance.ShowMessageBox("Success", "Username update successful!", new string[] { "OK" }, (button) => {
-                    // The panel closes only when the message box is dismissed. syncedUsername is
-                    // not updated here.
+                    // The panel closes only when the message box is dismissed.
                     showUsernameGUI = false;
                 });
 

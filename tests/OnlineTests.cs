@@ -186,6 +186,8 @@ public class OnlineTests : Play
         Assert.Equal("1 Player12 1200", Rows()[0]);
         Assert.Equal("10 Player3 300", Rows()[9]);
         Assert.False(Sprite("Title_LoadingScores").visible);
+        Run("tap PreviousButton");
+        Until(() => Rows().Length == 10);
 
         Run("tap NextButton");
         Until(() => Rows().Length == 3);
@@ -202,6 +204,7 @@ public class OnlineTests : Play
         Run("tap LeaderboardLeftButton", "tap LeaderboardLeftButton");
         Until(() => Shown("LeaderboardTitle") == "Level" && Text("Title_LoadingScores") == "No scores found.");
         Run("tap LeaderboardRightButton");
+        Assert.Equal("Fetching scores", Text("Title_LoadingScores"));
         Until(() => Shown("LeaderboardTitle") == "Arcade" && Rows().Length == 10);
 
         Run("tap FilterRightButton");
@@ -239,6 +242,8 @@ public class OnlineTests : Play
         Run("type 0 Ann2024", "click OK");
         Until(() => Printed("box: Success | Username update successful!"));
         Assert.Equal("Ann2024", Get("username?device=me"));
+        Run("tap UsernameButton", "type 0 Ann", "click OK");
+        Until(() => Get("username?device=me") == "Ann");
     }
 
     [Fact]

@@ -64,6 +64,20 @@ public class PowerupTests : Play
         Assert.Equal(left + gold, SavedPlayerPrefs.Instance.Gold);
     }
 
+    [Fact]
+    public void ExtraQuestionInFlippedTakesOnlyATileThatIsNotAnswered()
+    {
+        UnityEngine.Random.seed = 3;
+        SavedPlayerPrefs.Instance.Gold = 12000;
+        Start("FlippedMode");
+        Run("key back", "click Restart", "wait 0.5", "tap ExtraQuestionButton", "wait 0.5", "tap ContinueButton", "wait 3.6");
+        // The second answer comes while the first two tiles still turn, and seed 3 picks one of them.
+        Answer();
+        Answer();
+        Run("wait 0.5");
+        Assert.Equal(Tiles().Select(p => p.QuestionHelper.Answer).OrderBy(a => a), GameplayMode.QuestionList.Select(q => q.Answer).OrderBy(a => a));
+    }
+
     [Theory]
     [InlineData(null, 2, 60)]
     [InlineData("DoubleFastStreakButton", 4, 90)]
