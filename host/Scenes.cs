@@ -227,7 +227,8 @@ public static class Scenes
 
     /// <summary>
     /// One powerup: the object tagged PowerupButton holds the button (which moves to an active
-    /// slot when chosen) and, staying behind, its icon, coin, price and help mark.
+    /// slot when chosen) and, staying behind, its icon, coin, price and help mark (the button
+    /// finds the first three by their tags).
     /// </summary>
     static OTScale9Sprite Powerup(Transform parent, GlobalSingleton.Powerups powerup, string buttonName, string label, float x, float y)
     {
@@ -235,9 +236,9 @@ public static class Scenes
         var button = Button(buttonName, holder, 0, 0, 130, 110, label, null, true);
         var component = holder.gameObject.AddComponent<PowerupButton>();
         component.Powerup = powerup;
-        component.PowerupTexture = Sprite<OTSprite>(powerup + "Icon", holder, 0, 28, 40, 40, false, "PowerupTexture");
-        component.GoldTexture = Sprite<OTSprite>(powerup + "Coin", holder, -35, -35, 24, 24, false, "GoldTexture");
-        component.GoldText = Text(powerup + "Price", holder, 15, -35, "0", false, "GoldCount");
+        Sprite<OTSprite>(powerup + "Icon", holder, 0, 28, 40, 40, false, "PowerupTexture");
+        Sprite<OTSprite>(powerup + "Coin", holder, -35, -35, 24, 24, false, "GoldTexture");
+        Text(powerup + "Price", holder, 15, -35, "0", false, "GoldCount");
         component.HelpTextQuestionMark = Text(powerup + "Help", holder, 52, 42, "?", true);
         component.HelpTextQuestionMark.depth = -5;
         return button;

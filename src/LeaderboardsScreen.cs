@@ -102,8 +102,8 @@ public class LeaderboardsScreen : MonoBehaviour
 			playerBackgroundRectR[i].size = new Vector2(textOffset, playerBackgroundRectR[i].size.y);
 			playerBackgroundRectR[i].position = new Vector2(135, y);
 			playerBackgroundRectR[i].tintColor = (i % 2 == 0) 
-				? new Color(00f, 72f, 107f) / 255f
-				: new Color(09f, 89f, 128f) / 255f;
+				? new Color(00f / 255f, 72f / 255f, 107f / 255f)
+				: new Color(09f / 255f, 89f / 255f, 128f / 255f);
 
 			playerRank[i] = (Instantiate(PlayerRank.gameObject) as GameObject).GetComponent<OTTextSprite>();
 			// The clones share the template's parent so they move with the screen. The templates
@@ -402,7 +402,8 @@ public class LeaderboardsScreen : MonoBehaviour
 		if(InputManager.IsTouchOrClickFinished(InputManager.Button.MouseLeftClickOrMobileTap))
 		{
 			// Only a finished tap or click counts, so pressing and dragging does not change the
-			// page.
+			// page. As the mode and filter buttons do, the earlier fetch is stopped first.
+			StopAllCoroutines();
 			if(owner.name == "PreviousButton")
 			{
 				currentPage = Mathf.Max(currentPage - 1, 0);
@@ -457,8 +458,8 @@ public class LeaderboardsScreen : MonoBehaviour
 	public void ScoresLoaded(Score[] scores, int totalScoresFound)
 	{
 		// This stops every coroutine on this component, including the self-restarting
-		// AnimateLoadingText chain. Nothing else ends that loop, so the loading animation keeps
-		// running until results arrive here.
+		// AnimateLoadingText chain. Apart from the buttons that start a new load, nothing else
+		// ends that loop, so the loading animation keeps running until results arrive here.
 		StopAllCoroutines();
 
 		// If the user moves past the last page that has scores, step back a page and attempt

@@ -217,8 +217,12 @@ public class PracticeMenu : MonoBehaviour {
 		            {
 						// The || short-circuits: if the low value fails, the high value is not
 						// parsed, so only one error dialog shows per press.
-						if ( !ParseLowValue() || !ParseHighValue() )
+						if ( !ParseLowValue() || !ParseHighValue() ) {
+							GUILayout.EndHorizontal();
+							GUILayout.EndVertical();
+							GUILayout.EndArea();
 			               	return;
+						}
 
 		                // Equal bounds are allowed, so a range such as 5 to 5 is valid.
 		                if ( lowRangeValue <= highRangeValue ) {
@@ -286,8 +290,12 @@ public class PracticeMenu : MonoBehaviour {
 		            GUILayout.FlexibleSpace();
 		            if (GUILayout.Button("Start", GUILayout.Width(widthOffset), GUILayout.Height(100f)))
 		            {
-						if ( !ParseLowValue() || !ParseHighValue() )
+						if ( !ParseLowValue() || !ParseHighValue() ) {
+							GUILayout.EndHorizontal();
+							GUILayout.EndVertical();
+							GUILayout.EndArea();
 			               	return;
+						}
 
 		                if ( lowRangeValue <= highRangeValue ) {
 							SingletonBehavior<IAudioManager>.Instance.PlaySfx("Correct");

@@ -57,6 +57,17 @@ public class PowerupButton : MonoBehaviour {
         // Slot 0 x position; slots 1 and 2 sit 150 and 300 units to its right.
         this.activeXPosition1 = GameObject.Find("ActivePowerup1").GetComponent<OTScale9Sprite>().position.x;
 
+        //find children objects in scene
+        foreach (Transform childObj in this.transform)
+        {
+            if (childObj.tag == "PowerupTexture")
+                this.PowerupTexture = childObj.GetComponentInChildren<OTSprite>();
+            else if (childObj.tag == "GoldTexture")
+                this.GoldTexture = childObj.GetComponentInChildren<OTSprite>();
+            else if (childObj.tag == "GoldCount")
+                this.GoldText = childObj.GetComponentInChildren<OTTextSprite>();
+        }
+
         //blockanswerbutton check
         if (ChoosePowerups.ModeToLoad == GlobalSingleton.GameMode.Reverse)
         {
@@ -133,17 +144,6 @@ public class PowerupButton : MonoBehaviour {
         };
 
         this.button.onInput = this.HandleInput;
-
-        //find children objects in scene
-        foreach (Transform childObj in this.transform)
-        {
-            if (childObj.tag == "PowerupTexture")
-                this.PowerupTexture = childObj.GetComponentInChildren<OTSprite>();
-            else if (childObj.tag == "GoldTexture")
-                this.GoldTexture = childObj.GetComponentInChildren<OTSprite>();
-            else if (childObj.tag == "GoldCount")
-                this.GoldText = childObj.GetComponentInChildren<OTTextSprite>();
-        }
 
         // Must run after the child search so GoldText refers to this button's own text sprite.
         this.FindPowerupCost();

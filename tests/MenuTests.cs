@@ -55,6 +55,11 @@ public class MenuTests : Play
     public void MainMenuScreensSlideInAndBackAndIgnoreTapsWhileSliding()
     {
         Start("MainMenu");
+        // The title swaps a letter for a digit near 9.8 seconds, and swaps it back soon after.
+        Run("wait 9.8");
+        Assert.NotEqual("BEAT THE SUMS", Text("TitleText"));
+        Run("wait 0.5");
+        Assert.Equal("BEAT THE SUMS", Text("TitleText"));
         Run("tap PracticeButton");
         Assert.False(ScreenManager.CanNavigate);
         Run("tap BackButton", "wait 0.6");

@@ -64,11 +64,11 @@ public class OnlineTests : Play
     }
 
     /// <summary>Runs frames until the condition holds (server replies come on other threads).</summary>
-    void Until(Func<bool> done)
+    void Until(Func<bool> done, string step = "wait 0.1")
     {
         for (int i = 0; i < 300 && !done(); i++)
         {
-            Run("wait 0.1");
+            Run(step);
             Thread.Sleep(10);
         }
         Assert.True(done());
@@ -277,7 +277,8 @@ public class OnlineTests : Play
         Until(() => Rows().Length == 3);
         CountRequests();
         Run("tap NextButton");
-        Until(() => Rows().Length == 3);
+        // Frame by frame: the empty page is fetched again at once, with no "No scores found." between.
+        Until(() => { Assert.NotEqual("No scores found.", Text("Title_LoadingScores")); return Rows().Length == 3; }, "wait 0.033");
         Settle();
         Assert.Equal(2, requests);
         Assert.Equal("1 Player5 30", Rows()[0]);
