@@ -176,7 +176,6 @@ public class GameplayMode_Reverse : GameplayMode
         var textToRemove = "";
         // Removing a tile's text goes by its rendered value: the last whole " op value" term is
         // removed, so with duplicate values it may not be this tile's own text.
-        var textToRemoveLength = 0;
         switch (currentQuestionSign)
         {
             case MathBuster2.Sign.Add:
@@ -210,8 +209,7 @@ public class GameplayMode_Reverse : GameplayMode
             // tile is taken to be the first term, at index 0.
             RemoveFirstPartOfEquation(b, ref index, ref textToRemove, currentQuestionSign);
         }
-        textToRemoveLength = textToRemove.Length;
-        selectedAnswersText.text = selectedAnswersText.text.Remove(index, textToRemoveLength);
+        selectedAnswersText.text = selectedAnswersText.text.Remove(index, textToRemove.Length);
 
         if (currentQuestionSign == MathBuster2.Sign.Div || currentQuestionSign == MathBuster2.Sign.Sub)
         {
@@ -249,17 +247,17 @@ public class GameplayMode_Reverse : GameplayMode
         index = 0;
         switch (sign)
         {
-            case (MathBuster2.Sign.Add):
+            case MathBuster2.Sign.Add:
                 textToRemove = b.QuestionHelper.Answer + " + ";
                 break;
-            case (MathBuster2.Sign.Sub):
+            case MathBuster2.Sign.Sub:
                 textToRemove = b.QuestionHelper.Answer + " - ";
                 break;
-            case (MathBuster2.Sign.Mul):
+            case MathBuster2.Sign.Mul:
                 // Uses "*", while the equation text shows "x" for multiplication.
                 textToRemove = b.QuestionHelper.Answer + " * ";
                 break;
-            case (MathBuster2.Sign.Div):
+            case MathBuster2.Sign.Div:
                 textToRemove = b.QuestionHelper.Answer + " / ";
                 break;
         }
@@ -272,12 +270,11 @@ public class GameplayMode_Reverse : GameplayMode
 
     protected override void CreateBoardPieces()
     {
-        var totalPiecesInARow = 4;
         var gridLeftRightPadding = 0.1f;
         var gridLeftRightWidth = GlobalSingleton.DesignWidth*gridLeftRightPadding;
         var gridCenterWidth = GlobalSingleton.DesignWidth - gridLeftRightWidth;
         var spaceBetweenEachPiece = gridLeftRightWidth/(columns + 1);
-        var widthOfEachPiece = gridCenterWidth/totalPiecesInARow;
+        var widthOfEachPiece = gridCenterWidth/columns;
         size = new Vector2(widthOfEachPiece, widthOfEachPiece);
 
         for (var y = 0; y < rows; y++)
@@ -298,11 +295,11 @@ public class GameplayMode_Reverse : GameplayMode
                 boardPieceSprites.Add(sprite);
 
                 var pieceComponent = sprite.GetComponent<BoardPiece>();
-                pieceComponent.QuestionHelper = (QuestionList[(y * columns) + x]);
+                pieceComponent.QuestionHelper = QuestionList[(y * columns) + x];
                 pieceComponent.Index = (y * columns) + x;
                 boardPieces.Add(pieceComponent);
-                var pieceTextSprite = (sprite.GetComponentInChildren<OTTextSprite>());
-                pieceTextSprite.text = (pieceComponent.QuestionHelper.Answer.ToString());
+                var pieceTextSprite = sprite.GetComponentInChildren<OTTextSprite>();
+                pieceTextSprite.text = pieceComponent.QuestionHelper.Answer.ToString();
             }
         }
     }
@@ -381,30 +378,25 @@ public class GameplayMode_Reverse : GameplayMode
         // Random.Range with int arguments excludes the upper bound, hence the +1. Each tile
         // question is a single value with the second operand 0.
         var randomResult = UnityEngine.Random.Range(lowRange, highRange + 1);
-        MathBuster2.QuestionHelper question1 =
-            new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Add, randomResult);
-        return question1;
+        return new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Add, randomResult);
     }
 
     protected override MathBuster2.QuestionHelper FindMultiplication(int lowRange, int highRange)
     {
         var randomResult = UnityEngine.Random.Range(lowRange, highRange + 1);
-        MathBuster2.QuestionHelper question1 = new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Mul, randomResult);
-        return question1;
+        return new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Mul, randomResult);
     }
 
     protected override MathBuster2.QuestionHelper FindSubtraction(int lowRange, int highRange)
     {
         var randomResult = UnityEngine.Random.Range(lowRange, highRange + 1);
-        MathBuster2.QuestionHelper question1 = new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Sub, randomResult);
-        return question1;
+        return new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Sub, randomResult);
     }
 
     protected override MathBuster2.QuestionHelper FindDivision(int lowRange, int highRange)
     {
         var randomResult = UnityEngine.Random.Range(lowRange, highRange + 1);
-        MathBuster2.QuestionHelper question1 = new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Div, randomResult);
-        return question1;
+        return new MathBuster2.QuestionHelper(new Vector2(randomResult, 0), MathBuster2.Sign.Div, randomResult);
     }
 
     private string GetQuestionString(MathBuster2.QuestionHelper question1, MathBuster2.QuestionHelper question2)
@@ -465,24 +457,24 @@ public class GameplayMode_Reverse : GameplayMode
 
         switch (randomSign)
         {
-            case (MathBuster2.Sign.Add):
+            case MathBuster2.Sign.Add:
                 questionString = (question1.Answer + question2.Answer) + " (ADD)";
                 CurrentAnswer = question1.Answer + question2.Answer;
                 break;
 
-            case (MathBuster2.Sign.Mul):
+            case MathBuster2.Sign.Mul:
                 questionString = (question1.Answer*question2.Answer) + " (MULTIPLY)";
                 CurrentAnswer = question1.Answer*question2.Answer;
                 break;
 
 
-            case (MathBuster2.Sign.Sub):
+            case MathBuster2.Sign.Sub:
                 questionString = (question1.Answer - question2.Answer) + " (SUBTRACT)";
                 CurrentAnswer = question1.Answer - question2.Answer;
                 break;
 
 
-            case (MathBuster2.Sign.Div):
+            case MathBuster2.Sign.Div:
                 questionString = (question1.Answer/question2.Answer) + " (DIVIDE)";
                 CurrentAnswer = question1.Answer/question2.Answer;
                 break;
@@ -692,64 +684,64 @@ public class GameplayMode_Reverse : GameplayMode
             default:
                 if (index%questionsPerSign < 1)
                 {
-                    return FindAddition(1, 5);
+                    return FindAddition(1, easyRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 2)
                 {
-                    return FindSubtraction(1, 5);
+                    return FindSubtraction(1, easyRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 3)
                 {
-                    return FindMultiplication(1, 5);
+                    return FindMultiplication(1, multiplyRangeEasy);
                 }
-                return FindDivision(1, 5);
+                return FindDivision(1, easyRangeAddSubDiv);
 
             case 1: //Normal
                 if (index%questionsPerSign < 1)
                 {
-                    return FindAddition(1, 10);
+                    return FindAddition(1, normalRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 2)
                 {
-                    return FindSubtraction(1, 10);
+                    return FindSubtraction(1, normalRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 3)
                 {
-                    return FindMultiplication(1, 10);
+                    return FindMultiplication(1, multiplyRangeNormal);
                 }
-                return FindDivision(1, 10);
+                return FindDivision(1, normalRangeAddSubDiv);
 
             case 2: //Hard
 
                 if (index%questionsPerSign < 1)
                 {
-                    return FindAddition(1, 25);
+                    return FindAddition(1, hardRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 2)
                 {
-                    return FindSubtraction(1, 25);
+                    return FindSubtraction(1, hardRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 3)
                 {
-                    return FindMultiplication(1, 15);
+                    return FindMultiplication(1, multiplyRangeHard);
                 }
-                return FindDivision(1, 25);
+                return FindDivision(1, hardRangeAddSubDiv);
 
             case 3: //Insane
 
                 if (index%questionsPerSign < 1)
                 {
-                    return FindAddition(1, 50);
+                    return FindAddition(1, insaneRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 2)
                 {
-                    return FindSubtraction(1, 50);
+                    return FindSubtraction(1, insaneRangeAddSubDiv);
                 }
                 if (index%questionsPerSign < 3)
                 {
-                    return FindMultiplication(1, 20);
+                    return FindMultiplication(1, multiplyRangeInsane);
                 }
-                return FindDivision(1, 50);
+                return FindDivision(1, insaneRangeAddSubDiv);
         }
     }
 }
