@@ -42,7 +42,7 @@ public class GameOverScreen_Flipped : GameOverScreen
 
     protected override void AnimateScores()
     {
-        StartCoroutine(this.BeginAnimation(1f));
+        StartCoroutine(this.BeginAnimation(timeToWaitBeforeAnimatingScores));
     }
 
     private IEnumerator BeginAnimation(float timeToWaitBeforeAnimatingScores)

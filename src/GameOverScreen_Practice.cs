@@ -63,7 +63,7 @@ public class GameOverScreen_Practice : GameOverScreen {
 
 	protected override void AnimateScores()
 	{
-		StartCoroutine(this.BeginAnimation(1f));
+		StartCoroutine(this.BeginAnimation(timeToWaitBeforeAnimatingScores));
 	}
 	
 	private IEnumerator BeginAnimation(float timeToWaitBeforeAnimatingScores)

@@ -71,7 +71,7 @@ public class GameOverScreen_Reverse : GameOverScreen
 
     protected override void AnimateScores()
     {
-        StartCoroutine(BeginAnimation(1.0f));
+        StartCoroutine(BeginAnimation(timeToWaitBeforeAnimatingScores));
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ public class GameOverScreen_Reverse : GameOverScreen
 
         // Below 480 pixels wide the help box fills the whole screen; otherwise it is a centred
         // band starting 40% down the screen.
-        var width = Screen.width < 480 ? Screen.width : Screen.width * timeToAnimateEachValue;
+        var width = Screen.width < 480 ? Screen.width : Screen.width * 0.75f;
         var x = (Screen.width - width) / 2;
         var height = Screen.width < 480 ? Screen.height : Screen.height * 0.5f;
         var y = Screen.width < 480 ? 0 : Screen.height * 0.4f;
