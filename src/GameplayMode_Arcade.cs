@@ -24,7 +24,7 @@ public class GameplayMode_Arcade : GameplayMode
     const int multiplyRangeHard = 15;
     const int multiplyRangeInsane = 20;
 
-    QuestionHelper nextQuestionString;
+    QuestionHelper nextQuestionHelper;
 
     public OTTextSprite NextQuestionTextSprite;
 
@@ -79,14 +79,12 @@ public class GameplayMode_Arcade : GameplayMode
         // before the line that recomputes size.
         var heightOffset = (GlobalSingleton.DesignHeight / 2) - height - 300;
  
-        var maxRatio = columns;
-
         var sidePadding = 0.1f; // As a percentage of the screen to edge
         var totalSideOffset = GlobalSingleton.DesignWidth * sidePadding;
-        var halfWidth = GlobalSingleton.DesignWidth - totalSideOffset;
-        var eachOffsetX = totalSideOffset / (float)columns;
+        var gridCenterWidth = GlobalSingleton.DesignWidth - totalSideOffset;
+        var eachOffsetX = totalSideOffset / columns;
         // Tile width is 90% of the design width split over the columns, so all five columns fit.
-        var widthForEachPiece = halfWidth / (float)maxRatio;
+        var widthForEachPiece = gridCenterWidth / columns;
 
         size = new Vector2(widthForEachPiece, widthForEachPiece);
 
@@ -122,7 +120,7 @@ public class GameplayMode_Arcade : GameplayMode
     {
         // Accuracy is questions divided by guesses, clamped to 0..1; with no guesses the float
         // division gives infinity, which the clamp turns into 1.
-        accuracy = (float)totalQuestions / (float)TotalGuesses;
+        accuracy = (float)totalQuestions / TotalGuesses;
         accuracy = Mathf.Clamp(accuracy, 0f, 1f);
 
         Debug.Log("Time: " + CompletionTime);
@@ -228,26 +226,26 @@ public class GameplayMode_Arcade : GameplayMode
 
     public override void GetNewQuestionAndAnswer()
     {
-        if (nextQuestionString == null)
+        if (nextQuestionHelper == null)
         {
             // The first call always reads index 1, so the list needs at least two questions at the
             // start.
-            nextQuestionString = QuestionList[1];
+            nextQuestionHelper = QuestionList[1];
         }
         else if (QuestionList.Count <= 1)
         {
-            // With one question left there is no next question, and nextQuestionString is null.
-            nextQuestionString = null;
+            // With one question left there is no next question, and nextQuestionHelper is null.
+            nextQuestionHelper = null;
         }
         else
         {
-            nextQuestionString = QuestionList[1];
+            nextQuestionHelper = QuestionList[1];
         }
 
         CurrentQuestionString = GetQuestionString(QuestionList[0]);
         CurrentQuestionTextSprite.text = CurrentQuestionString;
 
-        NextQuestionString = GetQuestionString(nextQuestionString);
+        NextQuestionString = GetQuestionString(nextQuestionHelper);
         NextQuestionTextSprite.text = NextQuestionString;
 
         CurrentAnswer = QuestionList[0].Answer;

@@ -122,9 +122,7 @@ public class GameplayMode_Flipped : GameplayMode
 
     protected override void HandleInput(OTObject owner)
     {
-        // Here the single & also works as a logical AND on bools; it just evaluates both sides
-        // every time.
-        if (!pauseMenu.IsPaused & !preGameCountdown.IsActive && pauseMenu.InputEnabled)
+        if (!pauseMenu.IsPaused && !preGameCountdown.IsActive && pauseMenu.InputEnabled)
         {
             var piece = owner.GetComponent<BoardPiece>();
 
@@ -204,10 +202,10 @@ public class GameplayMode_Flipped : GameplayMode
 
     void CreateTimeModifiedSprite(BoardPiece boardPiece, bool isCorrectAnswer)
     {
-        var timeIncreased = OT.CreateObject(isCorrectAnswer ? "TimeIncreased" : "TimeDecreased");
-        timeIncreased.active = true;
+        var timePopup = OT.CreateObject(isCorrectAnswer ? "TimeIncreased" : "TimeDecreased");
+        timePopup.active = true;
 
-        var timeSprite = timeIncreased.GetComponent<OTTextSprite>();
+        var timeSprite = timePopup.GetComponent<OTTextSprite>();
         timeSprite.size = Vector2.one;
         timeSprite.alpha = 1f;
         timeSprite.text = isCorrectAnswer ? "+" + timeForCorrectAnswer : "-" + timeForIncorrectAnswer;
@@ -232,27 +230,27 @@ public class GameplayMode_Flipped : GameplayMode
         {
             switch (b.QuestionHelper.Sign)
             {
-                case (Sign.Add):
+                case Sign.Add:
                     currentAdditionRange += 2;
                     break;
 
-                case (Sign.Sub):
+                case Sign.Sub:
                     currentSubtractionRange += 2;
                     break;
 
-                case (Sign.Mul):
+                case Sign.Mul:
                     currentMultiplicationRange += 2;
                     break;
 
-                case (Sign.Div):
+                case Sign.Div:
                     currentDivisionRange += 2;
                     break;
 
-                case (Sign.Squared):
+                case Sign.Squared:
                     currentSquaredRange += 2;
                     break;
 
-                case (Sign.SquareRoot):
+                case Sign.SquareRoot:
                     currentSquareRootRange += 2;
                     break;
             }
@@ -283,26 +281,26 @@ public class GameplayMode_Flipped : GameplayMode
             // The index is taken from 0 to totalQuestions, so it assumes totalQuestions equals the
             // tile count. A tile still turning after its answer is never picked. The loop never ends
             // if every tile is answered or holds the next question.
-            var ri = UnityEngine.Random.Range(0, totalQuestions);
-            var chosenPiece = boardPieceSprites[ri].GetComponent<BoardPiece>();
+            var randomIndex = UnityEngine.Random.Range(0, totalQuestions);
+            var chosenPiece = boardPieceSprites[randomIndex].GetComponent<BoardPiece>();
             while (chosenPiece == b || chosenPiece.IsAnswered || chosenPiece.QuestionHelper == nextQuestionHelper)
             {
-                ri = UnityEngine.Random.Range(0, totalQuestions);
-                chosenPiece = boardPieceSprites[ri].GetComponent<BoardPiece>();
+                randomIndex = UnityEngine.Random.Range(0, totalQuestions);
+                chosenPiece = boardPieceSprites[randomIndex].GetComponent<BoardPiece>();
             }
 
             // The chosen tile is not answered, so its question is in the list. When several
             // questions match, the last match wins.
-            var extraQuestionAnsweredCorrectly = 3;
+            var extraQuestionIndex = 3;
             for (int i = 0; i < QuestionList.Count; i++)
             {
                 if (QuestionList[i].Answer == chosenPiece.QuestionHelper.Answer)
                 {
-                    extraQuestionAnsweredCorrectly = i;
+                    extraQuestionIndex = i;
                 }
             }
 
-            MarkCorrectAnswerAndGetNewPiece(chosenPiece, extraQuestionAnsweredCorrectly);
+            MarkCorrectAnswerAndGetNewPiece(chosenPiece, extraQuestionIndex);
         }
     }
 
@@ -420,15 +418,13 @@ public class GameplayMode_Flipped : GameplayMode
 
     protected override void CreateBoardPieces()
     {
-        var maxRatio = 4;
-
         var sidePadding = 0.1f; // As a percentage of the screen to edge
         var totalSideOffset = GlobalSingleton.DesignWidth * sidePadding;
-        var halfWidth = GlobalSingleton.DesignWidth - totalSideOffset;
+        var gridCenterWidth = GlobalSingleton.DesignWidth - totalSideOffset;
         // The gap uses columns + 1, so there is one gap on each side and one between each pair of
         // tiles.
-        var eachOffsetX = totalSideOffset / (float)(columns + 1);
-        var widthForEachPiece = halfWidth / (float)maxRatio;
+        var eachOffsetX = totalSideOffset / (columns + 1);
+        var widthForEachPiece = gridCenterWidth / columns;
 
         size = new Vector2(widthForEachPiece, widthForEachPiece);
 
@@ -472,7 +468,7 @@ public class GameplayMode_Flipped : GameplayMode
         }
         else
         {
-            accuracy = (float)correctGuesses / (float)TotalGuesses;
+            accuracy = (float)correctGuesses / TotalGuesses;
         }
 
         Debug.Log("total correctGuesses: " + correctGuesses);

@@ -87,14 +87,13 @@ public class GameplayMode_Practice : GameplayMode
 
     protected override void CreateBoardPieces()
     {
-        var totalPiecesInARow = 4;
         var gridLeftRightPadding = 0.1f;
         var gridLeftRightWidth = GlobalSingleton.DesignWidth * gridLeftRightPadding;
         var gridCenterWidth = GlobalSingleton.DesignWidth - gridLeftRightWidth;
         // Ten percent of the design width is split into columns+1 gaps. For example, a width of
         // 500 gives 50 px of padding, 10 px gaps and 112.5 px tiles.
         var spaceBetweenEachPiece = gridLeftRightWidth/(columns + 1);
-        var widthOfEachPiece = gridCenterWidth/totalPiecesInARow;
+        var widthOfEachPiece = gridCenterWidth/columns;
         size = new Vector2(widthOfEachPiece ,widthOfEachPiece);
 
         for (var y = 0; y < rows; y++)
@@ -118,9 +117,9 @@ public class GameplayMode_Practice : GameplayMode
                 var pieceComponent = sprite.GetComponent<BoardPiece>();
                 // The tile shares the QuestionHelper instance held in QuestionList, so a tile and
                 // its question stay linked by reference.
-                pieceComponent.QuestionHelper = (QuestionList[(y*columns) + x]);
-                var pieceTextSprite = (sprite.GetComponentInChildren<OTTextSprite>());
-                pieceTextSprite.text = (pieceComponent.QuestionHelper.Answer.ToString());
+                pieceComponent.QuestionHelper = QuestionList[(y*columns) + x];
+                var pieceTextSprite = sprite.GetComponentInChildren<OTTextSprite>();
+                pieceTextSprite.text = pieceComponent.QuestionHelper.Answer.ToString();
             }
         }
     }
@@ -294,7 +293,7 @@ public class GameplayMode_Practice : GameplayMode
                 //ENSURE ONLY VALID RANGES
                 if (MathType == MathBuster2.Sign.Add || MathType == MathBuster2.Sign.Sub)
                 {
-                    HighRange = Mathf.Clamp(HighRange, 0, 4999);
+                    HighRange = Mathf.Clamp(HighRange, 0, HighRangeMax);
                     
                 }
                 else if (MathType == MathBuster2.Sign.Mul || MathType == MathBuster2.Sign.Div || MathType == MathBuster2.Sign.Squared || MathType == MathBuster2.Sign.SquareRoot)

@@ -353,7 +353,7 @@ public class PracticeMenu : MonoBehaviour {
 
 	    // The cap depends on the operation: Add and Sub accept up to 4999, every other mode up to
 	    // 99. The 4-character text field already limits input to 9999.
-	    int maxRange = modeChosen == Sign.Add || modeChosen == Sign.Sub ? 4999 : 99;
+	    int maxRange = modeChosen == Sign.Add || modeChosen == Sign.Sub ? GameplayMode_Practice.HighRangeMax : 99;
 
 		//parse error
 		if ( !isParsedSuccessfully || highRangeValue > maxRange ) {
