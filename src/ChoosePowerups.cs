@@ -66,7 +66,7 @@ public class ChoosePowerups : MonoBehaviour
     private void Awake()
     {
         GameObject[] powerupButtonGameObjects = GameObject.FindGameObjectsWithTag("PowerupButton");
-        GameObject gO = GameObject.Find("Tab_BuyGold");
+        GameObject buyGoldTab = GameObject.Find("Tab_BuyGold");
 
         this.PowerupButtons = new PowerupButton[powerupButtonGameObjects.Length];
         for (int i = 0; i < powerupButtonGameObjects.Length; i++)
@@ -76,7 +76,7 @@ public class ChoosePowerups : MonoBehaviour
 
         this.GoldCount = SavedPlayerPrefs.Instance.Gold;
 
-        gO.transform.position = new Vector2(480f, 0);
+        buyGoldTab.transform.position = new Vector2(480f, 0);
 
        GoogleIABManager.consumePurchaseSucceededEvent += GoogleIABManager_consumePurchaseSucceededEvent;
     }

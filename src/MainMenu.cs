@@ -114,7 +114,7 @@ public class MainMenu : MonoBehaviour
 		GameObject[] menuButtons = GameObject.FindGameObjectsWithTag("MenuButton");
 		foreach (GameObject button in menuButtons)
 		{
-			var s = (OTScale9Sprite) button.GetComponent<OTScale9Sprite>();
+			var s = button.GetComponent<OTScale9Sprite>();
 			s.onInput = HandleInput;
 		}
 
@@ -312,15 +312,11 @@ public class MainMenu : MonoBehaviour
 				// fade stopped partway.
 				s.alpha = 0;
 
-				int leaderBoardsOffset = -1;
-				OTSprite leaderboard0Position = leaderboardsScript.leaderboardSprites[0];
 				// If the first leaderboard sprite sits within 5 units of x = 0, the sprite at
 				// index 1 is skipped; otherwise index 0 is skipped. A skipped sprite stays enabled
 				// at alpha 0.
-				leaderBoardsOffset = Mathf.Abs(leaderboard0Position.position.x) < 5 ? 1 : 0;
-				int modeSpriteOffset = -1;
-				OTSprite modeSpriteOffsetPosition = leaderboardsScript.modeSprites[0];
-				modeSpriteOffset = Mathf.Abs(modeSpriteOffsetPosition.position.x) < 5 ? 1 : 0;
+				int leaderBoardsOffset = Mathf.Abs(leaderboardsScript.leaderboardSprites[0].position.x) < 5 ? 1 : 0;
+				int modeSpriteOffset = Mathf.Abs(leaderboardsScript.modeSprites[0].position.x) < 5 ? 1 : 0;
 				if (o != leaderboardsScript.leaderboardSprites[leaderBoardsOffset] && o != leaderboardsScript.modeSprites[modeSpriteOffset])
 				{
 					iTween.FadeTo(o.gameObject, new Hashtable

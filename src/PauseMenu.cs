@@ -53,8 +53,7 @@ public class PauseMenu : ExecuteInEditMode_MonoBehavior
 		soundText = soundToggle ? "Sound: OFF" : "Sound: ON";
 
 		texture = new Texture2D(1, 1);
-		Color tempColor = new Color(0.05f, 0.05f, 0.05f, 1);
-		texture.SetPixels(new[] { tempColor });
+		texture.SetPixels(new[] { new Color(0.05f, 0.05f, 0.05f, 1) });
 		texture.Apply();
 	}
 
@@ -88,11 +87,11 @@ public class PauseMenu : ExecuteInEditMode_MonoBehavior
 
 			// The rows stack downward from the centre. With h = 800, height 96 and offset 32,
 			// their tops fall at 208, 336, 464 and 592, each 128 apart.
-			bool temp = GUI.Toggle(new Rect((w / 2) - (buttonWidth / 2), (h / 2) - (buttonHeight * 2), buttonWidth, buttonHeight), soundToggle, soundText);
-			if (temp != soundToggle)
+			bool newSoundToggle = GUI.Toggle(new Rect((w / 2) - (buttonWidth / 2), (h / 2) - (buttonHeight * 2), buttonWidth, buttonHeight), soundToggle, soundText);
+			if (newSoundToggle != soundToggle)
 			{
 				SingletonBehavior<IAudioManager>.Instance.ToggleAudio();
-				soundToggle = temp;
+				soundToggle = newSoundToggle;
 				soundText = soundToggle ? "Sound: OFF" : "Sound: ON";
 				// The confirmation sound plays only when audio has just been turned back on.
 				if (!soundToggle)

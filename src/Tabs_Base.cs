@@ -251,20 +251,20 @@ public class PowerupButton : MonoBehaviour {
             Debug.Log("enabled powerups: " + GlobalSingleton.EnabledPowerups, this);
             this.choosePowerupsScript.GoldCount -= this.powerupCost;
             //move the object itself!
-            var readonlyActivePowerupXPosition = this.activeXPosition1 + 150 * this.choosePowerupsScript.ActivePowerups.Count;
+            var activePowerupXPosition = this.activeXPosition1 + 150 * this.choosePowerupsScript.ActivePowerups.Count;
             if (!this.choosePowerupsScript.ActivePowerups.ContainsValue(0))
             {
-                readonlyActivePowerupXPosition
+                activePowerupXPosition
                     = this.activeXPosition1;
             }
             else if (!this.choosePowerupsScript.ActivePowerups.ContainsValue(1))
             {
-                readonlyActivePowerupXPosition
+                activePowerupXPosition
                     = this.activeXPosition1 + 150;
             }
             else
             {
-                readonlyActivePowerupXPosition
+                activePowerupXPosition
                     = this.activeXPosition1 + 300;
             }
             
@@ -273,7 +273,7 @@ public class PowerupButton : MonoBehaviour {
             iTween.MoveTo(button.gameObject,
                iTween.Hash(
                    "time", .33f,
-                   "x", readonlyActivePowerupXPosition,
+                   "x", activePowerupXPosition,
                    "y", 150,
                    "includechildren", false
                )
