@@ -31,8 +31,8 @@ public class BoardPiece : MonoBehaviour
         if (Sprite.position.x - Sprite.size.x / 2 > GlobalSingleton.DesignWidth / 2)
         {
             // Wraps only once the tile's left edge passes the right border, then places its right
-            // edge at the left border, so the tile slides in from off-screen. With a design width
-            // of 800 and tile width 100, the centre jumps from past 450 to -450.
+            // edge at the left border, so the tile slides in from off-screen. With the design width
+            // of 480 and tile width 100, the centre jumps from past 290 to -290.
             Sprite.position = new Vector2 (-Sprite.size.x / 2 - GlobalSingleton.DesignWidth  / 2, Sprite.position.y);
         }
 

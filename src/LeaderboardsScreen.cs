@@ -493,7 +493,7 @@ public class LeaderboardsScreen : MonoBehaviour
 			playerRank[i].text = scores[i].Rank.ToString();
 
 			playerName[i].visible = true;
-			playerName[i].text = scores[i].Username.ToString();
+			playerName[i].text = scores[i].Username;
 
 			playerScore[i].visible = true;
 			playerScore[i].text = scores[i].Points.ToString();
