@@ -49,13 +49,13 @@ public class GameOverScreen_Practice : GameOverScreen {
 		Debug.Log("Practice difficulty: " + GameplayMode_Practice.Difficulty);
 
 		if (GameplayMode_Practice.Difficulty != GlobalSingleton.PracticeDifficulty.Custom) {
-			string levelName = "Practice" + GameplayMode_Practice.MathType + GameplayMode_Practice.Difficulty + "Recent";
-			LocalScores.AddScore(levelName, LocalScores.LeaderboardType.Recent, "myName", this.score.Score);
+			string recentLevelName = "Practice" + GameplayMode_Practice.MathType + GameplayMode_Practice.Difficulty + "Recent";
+			LocalScores.AddScore(recentLevelName, LocalScores.LeaderboardType.Recent, "myName", this.score.Score);
 					
-			string levelName2 = "Practice" + GameplayMode_Practice.MathType +  GameplayMode_Practice.Difficulty;
-			LocalScores.AddScore(levelName2, LocalScores.LeaderboardType.HighestToLowest, "myName", this.score.Score);
+			string highestToLowestLevelName = "Practice" + GameplayMode_Practice.MathType +  GameplayMode_Practice.Difficulty;
+			LocalScores.AddScore(highestToLowestLevelName, LocalScores.LeaderboardType.HighestToLowest, "myName", this.score.Score);
 
-			DisplayLocalScores(LocalScores.GetScoresAsList(levelName, LocalScores.LeaderboardType.Recent));
+			DisplayLocalScores(LocalScores.GetScoresAsList(recentLevelName, LocalScores.LeaderboardType.Recent));
 		} else {
 			GameObject.Find("LocalScore_Recent").GetComponent<OTTextSprite>().text = "N/A in Custom";
 		}
